@@ -1,0 +1,66 @@
+// The host's start: builds the scene that is asked for, runs frames and takes one command a line from standard input.
+using System;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+    [STAThread]
+    public static int Main(string[] args)
+    {
+        Host.SceneBuilder = name => Scenes.Build(name, true);
+        Scenes.Build(args.Length > 0 ? args[0] : "LORRINEX_scene", true);
+        Host.RunFrame();
+        string line;
+        while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            Run(line);
+            Host.RunFrame();
+        }
+        if (!Host.QuitRequested) Application.Quit();
+        return 0;
+    }
+
+    // click NAME, type NAME TEXT, show NAME: what a person does with the scene's objects.
+    public static void Run(string line)
+    {
+        string[] words = line.Trim().Split(new[] { ' ' }, 3);
+        GameObject target = words.Length > 1 ? UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == words[1]) : null;
+        if (target == null) { Console.WriteLine("? " + line); return; }
+        string text = words.Length > 2 ? words[2] : "";
+        try
+        {
+            switch (words[0])
+            {
+                case "click":
+                    target.GetComponent<Button>().OnPointerClick(null);
+                    break;
+                case "type":
+                    if (target.GetComponent<InputField>() is InputField field) { field.text = text; field.onEndEdit.Invoke(text); }
+                    else if (target.GetComponent<Slider>() is Slider slider) slider.value = float.Parse(text);
+                    else target.GetComponent<Dropdown>().value = int.Parse(text);
+                    break;
+                case "show":
+                    Console.WriteLine(Show(target));
+                    break;
+                default:
+                    Console.WriteLine("? " + line);
+                    break;
+            }
+        }
+        catch (Exception e) { Host.Report(e); }
+    }
+
+    static string Show(GameObject go)
+    {
+        Transform t = go.transform;
+        string s = go.name + (go.activeInHierarchy ? " active" : " inactive") + " position " + t.position + " rotation " + t.eulerAngles + " scale " + t.localScale;
+        string text = go.GetComponent<InputField>()?.text ?? go.GetComponent<Text>()?.text ?? go.GetComponent<TMP_Text>()?.text;
+        if (text != null) s += " text \"" + text + "\"";
+        Texture texture = go.GetComponent<Renderer>()?.material?.mainTexture ?? go.GetComponent<RawImage>()?.texture ?? go.GetComponent<Image>()?.sprite?.texture;
+        if (texture != null) s += " texture " + texture.width + "x" + texture.height;
+        return s;
+    }
+}

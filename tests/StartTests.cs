@@ -1,0 +1,59 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Forms = System.Windows.Forms;
+
+public class StartTests
+{
+    // Starts the program as its Main does and answers the licence box, returning the box's text.
+    static string StartAndAnswerBox()
+    {
+        string shown = null;
+        var timer = new Forms.Timer { Interval = 300 };
+        timer.Tick += (s, e) =>
+        {
+            foreach (var form in Forms.Application.OpenForms.Cast<Forms.Form>().ToList())
+            {
+                shown = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(form) as string ?? form.Text;
+                form.Close();
+            }
+        };
+        timer.Start();
+        Host.Reset();
+        System.Console.SetIn(new StringReader(""));
+        Program.Main(new string[0]);
+        timer.Stop();
+        return shown;
+    }
+
+    [Fact]
+    public void StartRefusesWithoutAValidLicence()
+    {
+        string key = Path.Combine(Application.streamingAssetsPath, "license.key");
+        File.Delete(key);
+        Assert.Contains("License file not found!", StartAndAnswerBox());
+        Assert.True(Host.QuitRequested);
+
+        File.WriteAllText(key, "not a licence");
+        try
+        {
+            Assert.Contains("License verification failed!", StartAndAnswerBox());
+            Assert.True(Host.QuitRequested);
+        }
+        finally { File.Delete(key); }
+    }
+
+    [Fact]
+    public void ImportedPngLandsOnLayerZero()
+    {
+        Play.Start();
+        string png = Play.Png("plan.png", 400, 200);
+        Play.Do("click Layer0Import", png);
+        var plane = GameObject.Find("LayerPlane0");
+        var texture = plane.GetComponent<Renderer>().material.mainTexture;
+        Assert.Equal(new[] { 400, 200 }, new[] { texture.width, texture.height });
+        Assert.Equal(2f, plane.transform.localScale.x / plane.transform.localScale.z, 3);
+        Assert.Equal("plan.png", Play.Get<UnityEngine.UI.Text>("Layer0FileName").text);
+    }
+}
