@@ -31,6 +31,26 @@ static class Play
         for (int i = 0; i < count; i++) Host.RunFrame();
     }
 
+    // Presses and releases the left button with the mouse over a world point, as seen from the main camera.
+    public static void ClickAt(Vector3 world)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+        Input.SetMouseButton(0, true);
+        Host.RunFrame();
+        Input.SetMouseButton(0, false);
+        Host.RunFrame();
+    }
+
+    // Puts a room configuration of the test's own in place of the shipped one while `body` runs.
+    public static void WithConfig(string json, System.Action body)
+    {
+        string path = Path.Combine(Application.streamingAssetsPath, "Zalmelia_config.json");
+        string shipped = File.ReadAllText(path);
+        File.WriteAllText(path, json);
+        try { body(); }
+        finally { File.WriteAllText(path, shipped); }
+    }
+
     public static T Get<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
     public static string Png(string name, int width, int height)
