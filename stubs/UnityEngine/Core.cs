@@ -591,6 +591,7 @@ namespace UnityEngine
             LastException = null;
             Input.EndFrame(true);
             Input.mousePosition = Vector3.zero;
+            Screen.SetResolution(1920, 1080, false);
             EventSystems.EventSystem.pointerOverUI = false;
         }
     }
