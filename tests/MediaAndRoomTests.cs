@@ -45,7 +45,6 @@ public class MediaAndRoomTests
         Application.Quit();
 
         Play.Start("Media_scene");
-        Play.Frames(1); // the rows made in MediaPlayer.Start start on the next frame
         Assert.Equal(new[] { "clip.mp4" }, Names());
         Click(Rows()[0], "Play");
         Assert.Equal(mp4, Play.Get<VideoPlayer>("VideoPlayer").url);
@@ -72,7 +71,6 @@ public class MediaAndRoomTests
     {
         Play.Start();
         Play.Do("type ModeDropdown 1");
-        Play.Frames(1); // the new scene starts on the frame after it is loaded
         Assert.NotNull(Play.Get<MediaPlayer>("Manager"));
         Assert.Null(GameObject.Find("Layer0"));
         Play.Do("type ModeDropdown 0");

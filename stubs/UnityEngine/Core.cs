@@ -524,16 +524,23 @@ namespace UnityEngine
         static IEnumerable<MonoBehaviour> Live() =>
             Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.enabled && b.gameObject.activeInHierarchy && !b.destroyed);
 
+        // Objects made during a Start get theirs in the same pass, before any Update.
+        static void StartNew()
+        {
+            for (List<MonoBehaviour> pending; (pending = Live().Where(b => !b.started).ToList()).Count > 0;)
+                foreach (var b in pending)
+                {
+                    b.started = true;
+                    Call(b, "Start");
+                }
+        }
+
         public static void RunFrame()
         {
             var actions = nextFrame;
             nextFrame = new List<Action>();
             foreach (var a in actions) a();
-            foreach (var b in Live().Where(b => !b.started).ToList())
-            {
-                b.started = true;
-                Call(b, "Start");
-            }
+            StartNew();
             if (Input.GetMouseButtonDown(0) && Camera.main is Camera cam && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out var hit))
                 foreach (var b in hit.collider.gameObject.GetComponents<MonoBehaviour>().Where(b => b.enabled && b.started).ToList()) Call(b, "OnMouseDown");
             foreach (var b in Live().Where(b => b.started).ToList()) Call(b, "Update");
@@ -554,6 +561,7 @@ namespace UnityEngine
                 sceneToLoad = null;
                 foreach (var g in Scene().Where(g => g.transform.parent == null)) DestroyNow(g);
                 SceneBuilder?.Invoke(name);
+                StartNew();
             }
             Input.EndFrame(false);
             Time.frameCount++;
