@@ -283,6 +283,18 @@ public static class Scenes
         Btn("ConfirmOverwrite", export.SaveData, export.WarningBox.transform);
         Btn("Save", export.SaveButton);
 
+        var fileList = manager.AddComponent<DataFileList>();
+        fileList.listContent = Panel("DataFileContent").transform;
+        var row = Ui<DataFileControl>("DataFileRow");
+        row.gameObject.AddComponent<Image>().color = new Color32(48, 48, 48, 255);
+        Label("LoadFileName", "", row.transform);
+        row.ShowButton = Btn("Show", row.showData, row.transform);
+        row.DeleteButton = Btn("Delete", row.deleteData, row.transform);
+        row.ColorButton = Btn("Color", row.colorChange, row.transform);
+        row.DeleteButton.interactable = row.ColorButton.interactable = false;
+        Host.MakePrefab(row.gameObject);
+        fileList.rowPrefab = row.gameObject;
+
         var compare = manager.AddComponent<Compare>();
         compare.logText_Obj = Label("CompareObjects");
         compare.logText_File = Label("CompareFiles");

@@ -329,6 +329,8 @@ namespace UnityEngine
         internal bool Intersect(Ray ray, out RaycastHit hit)
         {
             hit = default;
+            Vector3 s = transform.lossyScale;
+            if (s.x == 0 || s.y == 0 || s.z == 0) return false; // a collider scaled to nothing is not hit
             Bounds box = LocalBox;
             Vector3 o = transform.InverseTransformPoint(ray.origin), d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
             float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
