@@ -90,7 +90,7 @@ public class ImportModel : MonoBehaviour
         float screenWidth = screenHeight * targetCamera.aspect;
 
         float objectWidth = bounds.size.x;
-        float objectHeight = bounds.size.y;
+        float objectHeight = bounds.size.z;
 
         // Fits 90% of the view on the tighter axis. A model of zero width or height divides by
         // zero.

@@ -353,6 +353,8 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         public Vector3 center = Vector3.zero, size = Vector3.one;
+        // As in Unity, a box added beside a mesh fits the mesh's bounds.
+        void Awake() { if (GetComponent<MeshRenderer>() is MeshRenderer r) { center = r.localBounds.center; size = r.localBounds.size; } }
         internal override Bounds LocalBox => new Bounds(center, size);
     }
     public class MeshCollider : Collider { }
