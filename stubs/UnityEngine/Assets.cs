@@ -62,31 +62,6 @@ namespace UnityEngine
         }
 
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
-
-        public byte[] EncodeToPNG()
-        {
-            using (var bmp = new Bitmap(width, height, PixelFormat.Format32bppArgb))
-            using (var ms = new MemoryStream())
-            {
-                if (pixels != null)
-                {
-                    var bd = bmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
-                    var row = new byte[width * 4];
-                    for (int j = 0; j < height; j++)
-                    {
-                        for (int i = 0, o = (height - 1 - j) * width; i < width; i++)
-                        {
-                            var c = pixels[o + i];
-                            row[i * 4] = c.b; row[i * 4 + 1] = c.g; row[i * 4 + 2] = c.r; row[i * 4 + 3] = c.a;
-                        }
-                        Marshal.Copy(row, 0, bd.Scan0 + j * bd.Stride, row.Length);
-                    }
-                    bmp.UnlockBits(bd);
-                }
-                bmp.Save(ms, ImageFormat.Png);
-                return ms.ToArray();
-            }
-        }
     }
 
     public class RenderTexture : Texture
@@ -227,7 +202,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.WriteLine(message ?? "Null");
         public static void LogWarning(object message) => Console.WriteLine(message ?? "Null");
-        public static void LogError(object message) => Console.WriteLine(message ?? "Null");
     }
 
     public static class Random
@@ -243,7 +217,7 @@ namespace UnityEngine
         {
             int k = Math.Max(1, superSize);
             try { using (var bmp = new Bitmap(Math.Max(1, Screen.width * k), Math.Max(1, Screen.height * k))) bmp.Save(filename, ImageFormat.Png); }
-            catch (Exception e) { Debug.LogError("Failed to store screenshot " + filename + ": " + e.Message); }
+            catch (Exception e) { Debug.Log("Failed to store screenshot " + filename + ": " + e.Message); }
         }
     }
 }
