@@ -9,11 +9,9 @@ namespace Paroxe.PdfRenderer
     {
         readonly PigDocument doc;
         public bool IsValid { get; }
-        public string FilePath { get; }
 
         public PDFDocument(string filePath)
         {
-            FilePath = filePath;
             try { doc = PigDocument.Open(filePath); IsValid = doc.NumberOfPages > 0; }
             catch (Exception) { IsValid = false; }
         }

@@ -1,32 +1,27 @@
 // Stand-in for the SteamVR / OpenVR plug-in (Valve.VR): no tracked device is connected unless a test connects one.
-using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
 namespace Valve.VR
 {
-    public enum ETrackedDeviceClass { Invalid, HMD, Controller, GenericTracker, TrackingReference, DisplayRedirect }
+    public enum ETrackedDeviceClass { Invalid, HMD, Controller, GenericTracker }
     public enum ETrackedDeviceProperty { Prop_ModelNumber_String = 1001, Prop_SerialNumber_String = 1002 }
-    public enum ETrackedPropertyError { TrackedProp_Success, TrackedProp_WrongDataType, TrackedProp_WrongDeviceClass, TrackedProp_BufferTooSmall, TrackedProp_UnknownProperty, TrackedProp_InvalidDevice }
+    public enum ETrackedPropertyError { TrackedProp_Success, TrackedProp_UnknownProperty = 4 }
 
     public class CVRSystem
     {
-        // Set by tests: each device's class, and its string properties.
+        // Set by tests: each device's class.
         public ETrackedDeviceClass[] deviceClass = new ETrackedDeviceClass[OpenVR.k_unMaxTrackedDeviceCount];
-        public Dictionary<(uint, ETrackedDeviceProperty), string> properties = new Dictionary<(uint, ETrackedDeviceProperty), string>();
 
         public ETrackedDeviceClass GetTrackedDeviceClass(uint unDeviceIndex) =>
             unDeviceIndex < deviceClass.Length ? deviceClass[unDeviceIndex] : ETrackedDeviceClass.Invalid;
 
+        // No device here has string properties.
         public uint GetStringTrackedDeviceProperty(uint unDeviceIndex, ETrackedDeviceProperty prop, StringBuilder pchValue, uint unBufferSize, ref ETrackedPropertyError pError)
         {
             pchValue?.Clear();
-            if (GetTrackedDeviceClass(unDeviceIndex) == ETrackedDeviceClass.Invalid) { pError = ETrackedPropertyError.TrackedProp_InvalidDevice; return 0; }
-            if (!properties.TryGetValue((unDeviceIndex, prop), out var value)) { pError = ETrackedPropertyError.TrackedProp_UnknownProperty; return 0; }
-            if (value.Length + 1 > unBufferSize) { pError = ETrackedPropertyError.TrackedProp_BufferTooSmall; return (uint)value.Length + 1; }
-            pchValue?.Append(value);
-            pError = ETrackedPropertyError.TrackedProp_Success;
-            return (uint)value.Length + 1;
+            pError = ETrackedPropertyError.TrackedProp_UnknownProperty;
+            return 0;
         }
     }
 
