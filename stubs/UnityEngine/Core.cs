@@ -47,7 +47,7 @@ namespace UnityEngine
 
         static GameObject CloneObjects(GameObject source, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            var go = new GameObject(source.name) { tag = source.tag };
             go.active = source.active;
             RectTransform from = (RectTransform)source.transform, to = (RectTransform)go.transform;
             to.localPosition = from.localPosition; to.localRotation = from.localRotation; to.localScale = from.localScale;
@@ -93,7 +93,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool active = true, asset;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public Transform transform { get; }
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)
@@ -108,8 +107,7 @@ namespace UnityEngine
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public void SetActive(bool value) => active = value;
 
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type type) => AddComponent(type, true);
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T), true);
         internal Component AddComponent(Type type, bool awake)
         {
             var c = (Component)Activator.CreateInstance(type, true);
@@ -119,7 +117,6 @@ namespace UnityEngine
             return c;
         }
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -164,7 +161,6 @@ namespace UnityEngine
         public string tag { get => go.tag; set => go.tag = value; }
         public override string name { get => go.name; set => go.name = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     }
