@@ -18,7 +18,6 @@ namespace UnityEngine.EventSystems
         static EventSystem s_Current;
         public static EventSystem current { get => s_Current ?? (s_Current = new EventSystem()); set => s_Current = value; }
         public bool IsPointerOverGameObject() => pointerOverUI;
-        public bool IsPointerOverGameObject(int pointerId) => pointerOverUI;
     }
 
     public class PointerEventData
@@ -159,5 +158,4 @@ namespace TMPro
         public float fontSize = 36;
     }
     public class TextMeshPro : TMP_Text { }
-    public class TextMeshProUGUI : TMP_Text { }
 }
