@@ -26,8 +26,8 @@ public static class Program
     // click NAME, type NAME TEXT, show NAME: what a person does with the scene's objects.
     public static void Run(string line)
     {
-        string[] words = line.Trim().Split(new[] { ' ' }, 3);
-        GameObject target = words.Length > 1 ? UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == words[1]) : null;
+        string[] words = line.Trim().Split(new[] { ' ' }, line.Trim().StartsWith("type ") ? 3 : 2);
+        GameObject target = words.Length > 1 ? Find(words[1]) : null;
         if (target == null) { Console.WriteLine("? " + line); return; }
         string text = words.Length > 2 ? words[2] : "";
         try
@@ -51,6 +51,15 @@ public static class Program
             }
         }
         catch (Exception e) { Host.Report(e); }
+    }
+
+    // NAME is the first object of that name in scene order, NAME#N the Nth; hidden objects count, prefabs don't.
+    static GameObject Find(string name)
+    {
+        int hash = name.LastIndexOf('#'), n;
+        if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out n)) n = 1;
+        else name = name.Substring(0, hash);
+        return UnityEngine.Object.FindObjectsOfType<Transform>(true).Select(t => t.gameObject).Where(g => g.name == name).Skip(n - 1).FirstOrDefault();
     }
 
     static string Show(GameObject go)

@@ -230,6 +230,7 @@ public static class Scenes
         picture.PdfPageUI = Panel("PicturePdfPageUI", false);
         picture.pdfPageCountUI = Label("PicturePdfPageCount", "", picture.PdfPageUI.transform);
         var picturePage = Field("PicturePdfPage", null, picture.PdfPageUI.transform);
+        picturePage.text = "0";
         picturePage.onEndEdit.AddListener(_ => picture.RenderNewPdfPage(picturePage.textComponent));
         Btn("PicturePdfNext", () => picture.PdfNextPage(picturePage), picture.PdfPageUI.transform);
         Btn("PicturePdfPrev", () => picture.PdfPrevPage(picturePage), picture.PdfPageUI.transform);

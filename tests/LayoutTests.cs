@@ -36,13 +36,6 @@ public class LayoutTests
     static string Compared() => string.Join("|", new[] { "CompareObjects", "CompareFiles", "ComparePositions", "CompareDistances" }.Select(Text));
     static bool[] Enabled(GameObject row) => new[] { "Show", "Delete", "Color" }.Select(b => row.transform.Find(b).GetComponent<Button>().interactable).ToArray();
 
-    // Clicks a button of the saved-file row for `file`.
-    static void Press(string dir, string file, string button)
-    {
-        GameObject.Find(dir + file).transform.Find(button).GetComponent<Button>().OnPointerClick(null);
-        Host.RunFrame();
-    }
-
     [Fact]
     public void SaveWritesImageModelAndMarkerLinesAndAsksBeforeOverwriting()
     {
@@ -113,15 +106,15 @@ public class LayoutTests
     [Fact]
     public void CompareListsMarkersThatMoved()
     {
-        string dir = StartIn("compare");
+        StartIn("compare");
         Save("A");
         Marker(2).position += new Vector3(1, 0, 0);
         Save("B");
-        Press(dir, "A.json", "Show");
+        Play.Do("click Show");
         Play.Do("click Compare");
         Assert.Equal("|||", Compared());
 
-        Press(dir, "B.json", "Show");
+        Play.Do("click Show#2");
         Play.Do("click Compare");
         Assert.Equal("Marker2\n|A.json\nB.json\n|(1.000 , -0.750 ; 0.000°) \n(1.000 , 0.250 ; 0.000°)\n|1.000\n", Compared());
     }

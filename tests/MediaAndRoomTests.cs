@@ -11,11 +11,6 @@ public class MediaAndRoomTests
 {
     static Transform[] Rows() => GameObject.Find("PlaylistContent").transform.Cast<Transform>().ToArray();
     static string[] Names() => Rows().Select(r => r.Find("FileName").GetComponent<Text>().text).ToArray();
-    static void Click(Transform row, string button)
-    {
-        row.Find(button).GetComponent<Button>().OnPointerClick(null);
-        Host.RunFrame();
-    }
 
     [Fact]
     public void PlaylistPlaysImagesAndVideosAndIsKeptOverQuit()
@@ -29,24 +24,24 @@ public class MediaAndRoomTests
         Play.Do("click Browse", "");
         Assert.Equal(new[] { "floor.png", "clip.mp4" }, Names());
 
-        Click(Rows()[0], "Play");
+        Play.Do("click Play");
         var texture = GameObject.Find("MediaPlane").GetComponent<Renderer>().material.mainTexture;
         Assert.Equal(new[] { 64, 32 }, new[] { texture.width, texture.height });
 
         var video = Play.Get<VideoPlayer>("VideoPlayer");
-        Click(Rows()[1], "Play");
+        Play.Do("click Play#2");
         Assert.Equal(mp4, video.url);
         Assert.True(video.isPlaying);
-        Click(Rows()[1], "Stop");
+        Play.Do("click Stop#2");
         Assert.False(video.isPlaying);
 
-        Click(Rows()[0], "Delete");
+        Play.Do("click Delete");
         Assert.Equal(new[] { "clip.mp4" }, Names());
         Application.Quit();
 
         Play.Start("Media_scene");
         Assert.Equal(new[] { "clip.mp4" }, Names());
-        Click(Rows()[0], "Play");
+        Play.Do("click Play");
         Assert.Equal(mp4, Play.Get<VideoPlayer>("VideoPlayer").url);
     }
 

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using UglyToad.PdfPig.Writer;
 using UnityEngine;
 using Xunit;
 using Forms = System.Windows.Forms;
@@ -55,5 +56,31 @@ public class StartTests
         Assert.Equal(new[] { 400, 200 }, new[] { texture.width, texture.height });
         Assert.Equal(2f, plane.transform.localScale.x / plane.transform.localScale.z, 3);
         Assert.Equal("plan.png", Play.Get<UnityEngine.UI.Text>("Layer0FileName").text);
+    }
+
+    [Fact]
+    public void ShowTakesNamesWithSpacesAndHiddenObjectsAndPdfPagesStartAtZero()
+    {
+        Play.Start();
+        var builder = new PdfDocumentBuilder();
+        for (int i = 0; i < 3; i++) builder.AddPage(200, 100);
+        string pdf = Path.Combine(Play.Dir, "pages.pdf");
+        File.WriteAllBytes(pdf, builder.Build());
+        var output = new StringWriter();
+        var console = System.Console.Out;
+        System.Console.SetOut(output);
+        try
+        {
+            foreach (string line in new[] { "click CameraToggle", "show Main Camera", "show 3D Camera", "show LayerPlane0" }) Play.Do(line);
+            Play.Do("click LoadPDF", pdf);
+            Play.Do("click PicturePdfNext");
+            Play.Do("show PicturePdfPage");
+        }
+        finally { System.Console.SetOut(console); }
+        string shown = output.ToString();
+        Assert.Contains("Main Camera inactive", shown);
+        Assert.Contains("3D Camera active", shown);
+        Assert.Contains("LayerPlane0 inactive", shown);
+        Assert.Matches("PicturePdfPage active .* text \"1\"", shown);
     }
 }

@@ -84,8 +84,9 @@ namespace UnityEngine
             return value;
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object =>
-            Host.Scene().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
+        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object =>
+            Host.Scene().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
     }
 
     public sealed class GameObject : Object
