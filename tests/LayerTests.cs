@@ -17,15 +17,6 @@ public class LayerTests : System.IDisposable
     static void Do(params string[] commands) { foreach (var c in commands) Play.Do(c); }
     static void Import(int i, string path = null) => Play.Do("click Layer" + i + "Import", path);
 
-    static string Write(string name, string text, params (double w, double h)[] pages)
-    {
-        string path = Path.Combine(Play.Dir, name);
-        var pdf = new UglyToad.PdfPig.Writer.PdfDocumentBuilder();
-        foreach (var p in pages) pdf.AddPage(p.w, p.h);
-        if (text == null) File.WriteAllBytes(path, pdf.Build()); else File.WriteAllText(path, text);
-        return path;
-    }
-
     static void Mouse(float x, float y, int button = -1, bool held = false)
     {
         if (button >= 0) Input.SetMouseButton(button, held);
@@ -42,17 +33,17 @@ public class LayerTests : System.IDisposable
         Assert.Equal("(1.80, 1.00, 0.90)", T(0).localScale.ToString()); // orthographic size 4.5 * 0.2
         Assert.Equal(((400, 200), LayerType.Image, "plan.png"), (Size(0), L(0).layerType, Text("Layer0FileName")));
 
-        Import(1, Write("plan.pdf", null, (200, 100), (100, 100)));
+        Import(1, Play.Write("plan.pdf", null, (200, 100), (100, 100)));
         Assert.Equal(("/ 2", (8000, 4000), LayerType.PDF), (Text("PdfPageCount"), Size(1), L(1).layerType));
 
-        Import(2, Write("plan.dxf", "0\nSECTION\n2\nENTITIES\n0\nLINE\n10\n0\n20\n0\n11\n300\n21\n100\n0\nENDSEC\n0\nEOF\n"));
+        Import(2, Play.Write("plan.dxf", "0\nSECTION\n2\nENTITIES\n0\nLINE\n10\n0\n20\n0\n11\n300\n21\n100\n0\nENDSEC\n0\nEOF\n"));
         Assert.True(Shown("LoadingBox"));
         Play.Frames(1);
         Assert.False(Shown("LoadingBox"));
         Assert.Equal(3f, T(2).localScale.x / T(2).localScale.z, 3);
         Assert.Equal((LayerType.CAD, "plan.dxf"), (L(2).layerType, Text("Layer2FileName")));
 
-        Import(3, Write("plan.txt", "text"));
+        Import(3, Play.Write("plan.txt", "text"));
         Import(3);
         Assert.Equal((false, "", ""), (L(3).layerPlane.activeSelf, L(3).filePath, Text("Layer3FileName")));
     }
@@ -62,7 +53,7 @@ public class LayerTests : System.IDisposable
     {
         Play.Start();
         Import(0, Play.Png("plan.png", 400, 200));
-        Import(1, Write("plan.pdf", null, (200, 100)));
+        Import(1, Play.Write("plan.pdf", null, (200, 100)));
 
         Do("click Layer0Select");
         Assert.Equal((false, "[0]", "1.8000"), (Shown("PdfPageUI"), Text("CurrentLayer"), Play.Get<InputField>("ScaleInput").text));
@@ -103,7 +94,7 @@ public class LayerTests : System.IDisposable
     public void PageControlsTurnTheActivePdfLayer()
     {
         Play.Start();
-        Import(1, Write("pages.pdf", null, (200, 100), (100, 100), (100, 200)));
+        Import(1, Play.Write("pages.pdf", null, (200, 100), (100, 100), (100, 200)));
         var page = Play.Get<InputField>("PdfPageInput");
         Do("type PdfPageInput 2");
         Assert.Equal(((8000, 8000), 1), (Size(1), L(1).pdfPageIndex));
@@ -178,7 +169,7 @@ public class LayerTests : System.IDisposable
     public void PresetSavesAndRestoresEveryLayer()
     {
         Play.Start();
-        string png = Play.Png("preset.png", 400, 200), pdf = Write("preset.pdf", null, (200, 100), (100, 100)), preset = Path.Combine(Play.Dir, "preset.json");
+        string png = Play.Png("preset.png", 400, 200), pdf = Play.Write("preset.pdf", null, (200, 100), (100, 100)), preset = Path.Combine(Play.Dir, "preset.json");
         Import(0, png);
         Import(1, pdf);
         Do("type PdfPageInput 2", "type Layer1Opacity 0.5", "click Up", "click RotateY", "type ScaleInput 3");
@@ -194,7 +185,7 @@ public class LayerTests : System.IDisposable
         Assert.Equal(was, Placement(1));
         Assert.Equal((0.5f, 0.5f, 1, true), (L(1).opacitySlider.value, Mat(1).GetFloat("_Opacity"), L(1).pdfPageIndex, L(0).layerPlane.activeSelf));
 
-        Play.Do("click LoadPreset", Write("bad.json", "not json"));
+        Play.Do("click LoadPreset", Play.Write("bad.json", "not json"));
         Assert.Equal((true, "preset.pdf"), (L(1).layerPlane.activeSelf, Text("Layer1FileName")));
         File.Delete(png);
         Play.Do("click LoadPreset", preset);

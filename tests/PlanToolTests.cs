@@ -1,5 +1,4 @@
 using System.IO;
-using UglyToad.PdfPig.Writer;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -94,10 +93,7 @@ public class PlanToolTests
     public void PdfPagesGoOnThePlaneOrTheScalingView()
     {
         Play.Start();
-        var builder = new PdfDocumentBuilder();
-        for (int i = 0; i < 3; i++) builder.AddPage(200, 100);
-        string pdf = Path.Combine(Play.Dir, "plan.pdf");
-        File.WriteAllBytes(pdf, builder.Build());
+        string pdf = Play.Write("plan.pdf", null, (200, 100), (200, 100), (200, 100));
         Play.Get<ImportPicture>("Manager").LoadPDF(pdf);
         Host.RunFrame();
         Assert.True(Plan.activeSelf && PlanTexture.height == 4000);

@@ -59,4 +59,14 @@ static class Play
         using (var bitmap = new Bitmap(width, height)) bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
         return path;
     }
+
+    // Writes `text`, or when it is null a PDF with the given page sizes.
+    public static string Write(string name, string text, params (double w, double h)[] pages)
+    {
+        string path = Path.Combine(Dir, name);
+        var pdf = new UglyToad.PdfPig.Writer.PdfDocumentBuilder();
+        foreach (var p in pages) pdf.AddPage(p.w, p.h);
+        if (text == null) File.WriteAllBytes(path, pdf.Build()); else File.WriteAllText(path, text);
+        return path;
+    }
 }

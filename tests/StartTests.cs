@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using UglyToad.PdfPig.Writer;
 using UnityEngine;
 using Xunit;
 using Forms = System.Windows.Forms;
@@ -62,10 +61,7 @@ public class StartTests
     public void ShowTakesNamesWithSpacesAndHiddenObjectsAndPdfPagesStartAtZero()
     {
         Play.Start();
-        var builder = new PdfDocumentBuilder();
-        for (int i = 0; i < 3; i++) builder.AddPage(200, 100);
-        string pdf = Path.Combine(Play.Dir, "pages.pdf");
-        File.WriteAllBytes(pdf, builder.Build());
+        string pdf = Play.Write("pages.pdf", null, (200, 100), (200, 100), (200, 100));
         var output = new StringWriter();
         var console = System.Console.Out;
         System.Console.SetOut(output);
