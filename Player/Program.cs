@@ -26,6 +26,7 @@ public static class Program
     // click NAME, type NAME TEXT, show NAME: what a person does with the scene's objects.
     public static void Run(string line)
     {
+        if (Device(line.Trim().Split(' '))) return;
         string[] words = line.Trim().Split(new[] { ' ' }, line.Trim().StartsWith("type ") ? 3 : 2);
         GameObject target = words.Length > 1 ? Find(words[1]) : null;
         if (target == null) { Console.WriteLine("? " + line); return; }
@@ -51,6 +52,39 @@ public static class Program
             }
         }
         catch (Exception e) { Host.Report(e); }
+    }
+
+    // mouse X Y, press [B], release [B], key NAME down|up, axis NAME VALUE, frames N: what the mouse, the keys and time give.
+    static bool Device(string[] w)
+    {
+        float x, y;
+        int n = 0;
+        switch (w[0])
+        {
+            case "mouse":
+                if (w.Length != 3 || !float.TryParse(w[1], out x) || !float.TryParse(w[2], out y)) return false;
+                Input.mousePosition = new Vector3(x, y, 0);
+                return true;
+            case "press":
+            case "release":
+                if (w.Length > 2 || w.Length == 2 && !int.TryParse(w[1], out n) || n < 0 || n > 2) return false;
+                Input.SetMouseButton(n, w[0] == "press");
+                return true;
+            case "key":
+                if (w.Length != 3 || !Enum.IsDefined(typeof(KeyCode), w[1]) || w[2] != "down" && w[2] != "up") return false;
+                Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1]), w[2] == "down");
+                return true;
+            case "axis":
+                if (w.Length < 3 || !float.TryParse(w[w.Length - 1], out x)) return false;
+                Input.SetAxis(string.Join(" ", w, 1, w.Length - 2), x);
+                return true;
+            case "frames":
+                if (w.Length != 2 || !int.TryParse(w[1], out n) || n < 1) return false;
+                for (int i = 1; i < n; i++) Host.RunFrame();
+                return true;
+            default:
+                return false;
+        }
     }
 
     // NAME is the first object of that name in scene order, NAME#N the Nth; hidden objects count, prefabs don't.

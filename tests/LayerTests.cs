@@ -153,6 +153,7 @@ public class LayerTests : System.IDisposable
         var container = GameObject.Find("AutoScalerContainer").transform;
         Input.SetAxis("Mouse ScrollWheel", 1);
         Mouse(100, 100);
+        Input.SetAxis("Mouse ScrollWheel", 0);
         Mouse(150, 120, 1, true);
         Mouse(150, 120, 1, false);
         Assert.Equal(1.3f, container.localScale.x, 4);

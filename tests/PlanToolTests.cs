@@ -25,7 +25,7 @@ public class PlanToolTests
         Vector3 a = Camera.main.WorldToScreenPoint(from), b = Camera.main.WorldToScreenPoint(to);
         Mouse(a.x, a.y, true); Mouse(b.x, b.y, true); Mouse(b.x, b.y);
     }
-    static void Scroll(float amount) { Input.SetAxis("Mouse ScrollWheel", amount); Host.RunFrame(); }
+    static void Scroll(float amount) { Input.SetAxis("Mouse ScrollWheel", amount); Host.RunFrame(); Input.SetAxis("Mouse ScrollWheel", 0); }
 
     [Fact]
     public void PlanMovesScalesAndTurns()
@@ -191,6 +191,7 @@ public class PlanToolTests
         Transform cam = GameObject.Find("3D Camera").transform;
         Input.SetAxis("Mouse X", 90); Input.SetAxis("Mouse Y", -30);
         Host.RunFrame();
+        Input.SetAxis("Mouse X", 0); Input.SetAxis("Mouse Y", 0);
         Near(new Vector3(30, 90, 0), cam.eulerAngles);
         Vector3 p = cam.position;
         Input.SetAxis("Vertical", 1); Input.SetAxis("Horizontal", 1);

@@ -62,21 +62,41 @@ public class StartTests
     {
         Play.Start();
         string pdf = Play.Write("pages.pdf", null, (200, 100), (200, 100), (200, 100));
-        var output = new StringWriter();
-        var console = System.Console.Out;
-        System.Console.SetOut(output);
-        try
+        string shown = Output(() =>
         {
             foreach (string line in new[] { "click CameraToggle", "show Main Camera", "show 3D Camera", "show LayerPlane0" }) Play.Do(line);
             Play.Do("click LoadPDF", pdf);
             Play.Do("click PicturePdfNext");
             Play.Do("show PicturePdfPage");
-        }
-        finally { System.Console.SetOut(console); }
-        string shown = output.ToString();
+        });
         Assert.Contains("Main Camera inactive", shown);
         Assert.Contains("3D Camera active", shown);
         Assert.Contains("LayerPlane0 inactive", shown);
         Assert.Matches("PicturePdfPage active .* text \"1\"", shown);
+    }
+
+    [Fact]
+    public void MouseKeysAxesAndFramesComeFromTheHostsLines()
+    {
+        Play.Start();
+        string shown = Output(() =>
+        {
+            foreach (string line in new[] { "mouse 870 660", "press", "frames 2", "release", "show Name", "click CameraToggle", "show 3D Camera",
+                "axis Vertical x", "frames 60", "show 3D Camera", "axis Vertical 1", "frames 60", "show 3D Camera" }) Play.Do(line);
+        });
+        Assert.Matches("Name active .* text \"Marker2\"", shown);
+        Assert.Contains("? axis Vertical x", shown);
+        var positions = shown.Split('\n').Where(l => l.StartsWith("3D Camera")).Select(l => l.Split(new[] { " position ", " rotation " }, 3, System.StringSplitOptions.None)[1]);
+        Assert.Equal(new[] { "(0.00, 5.00, -10.00)", "(0.00, 5.00, -10.00)", "(0.00, 5.00, -6.95)" }, positions); // 3 m/s for the axis line's frame and sixty more
+    }
+
+    static string Output(System.Action body)
+    {
+        var output = new StringWriter();
+        var console = System.Console.Out;
+        System.Console.SetOut(output);
+        try { body(); }
+        finally { System.Console.SetOut(console); }
+        return output.ToString();
     }
 }

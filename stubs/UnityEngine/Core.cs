@@ -424,7 +424,7 @@ namespace UnityEngine
 
     public enum KeyCode { None, Return, Escape, Space, UpArrow, DownArrow, LeftArrow, RightArrow, KeypadPlus, KeypadMinus, LeftShift, RightShift }
 
-    // Input is state that the host and tests set; the edges (down, up) and the mouse's per-frame axes last one frame.
+    // Input is state that the host and tests set; the edges (down, up) last one frame, an axis until it is set again.
     public static class Input
     {
         static readonly bool[] held = new bool[3], down = new bool[3], up = new bool[3];
@@ -448,7 +448,6 @@ namespace UnityEngine
         {
             Array.Clear(down, 0, 3);
             Array.Clear(up, 0, 3);
-            foreach (var axis in new[] { "Mouse ScrollWheel", "Mouse X", "Mouse Y" }) axes.Remove(axis);
             if (!all) return;
             Array.Clear(held, 0, 3);
             keys.Clear();
