@@ -219,15 +219,16 @@ public class AutoScaler : MonoBehaviour
         RectTransform previewImageRect = previewImage.GetComponent<RectTransform>();
         float ratio = (float)activateTexture.width / activateTexture.height;
 
-        // Keeps the preview at the texture's aspect ratio. Wide images keep the current height and
-        // grow in width, and tall images keep the width and grow in height.
+        // Keeps the preview at the texture's aspect ratio. The current shorter side becomes the
+        // height of wide images and the width of tall ones, and the other side grows.
+        float side = Mathf.Min(previewImageRect.sizeDelta.x, previewImageRect.sizeDelta.y);
         if (ratio >= 1)
         {
-            previewImageRect.sizeDelta = new Vector2(previewImageRect.sizeDelta.y * ratio, previewImageRect.sizeDelta.y);
+            previewImageRect.sizeDelta = new Vector2(side * ratio, side);
         }
         else
         {
-            previewImageRect.sizeDelta = new Vector2(previewImageRect.sizeDelta.x, previewImageRect.sizeDelta.x / ratio );
+            previewImageRect.sizeDelta = new Vector2(side, side / ratio );
         }
         previewImage.sprite = Sprite.Create(activateTexture, new Rect(0, 0, activateTexture.width, activateTexture.height), new Vector2(0.5f, 0.5f));
         blackoutPanel.SetActive(true);
@@ -236,7 +237,7 @@ public class AutoScaler : MonoBehaviour
     }
     public void ApplyAutoScaler()
     {
-        if (pointIndex < 3)
+        if (pointIndex < 3 || points[1] == points[2])
         {
             SystemMonitor.consoleLog.text = "(!) Add 2 points first to calculate scale";
             return;
@@ -252,9 +253,12 @@ public class AutoScaler : MonoBehaviour
         float pixelWidth = Mathf.Abs((points[2].x - points[1].x) * activateTexture.width);
         float pixelHeight = Mathf.Abs((points[2].y - points[1].y) * activateTexture.height);
         float pixelDistance = Mathf.Sqrt(pixelWidth * pixelWidth + pixelHeight * pixelHeight);
-        // Text that does not parse leaves measurementMeters at 0, which sets the layer's scale to
-        // zero.
-        float.TryParse(measurement.text, out measurementMeters);
+        // Text that does not parse leaves the layer's scale as it was.
+        if (!float.TryParse(measurement.text, out measurementMeters))
+        {
+            SystemMonitor.consoleLog.text = "(!) The measurement is not a number. Type the distance in metres";
+            return;
+        }
         float scaleMeter = measurementMeters / pixelDistance;
 
         Vector3 originPos = new Vector3((points[0].x - 0.5f) * activateTexture.width * scaleMeter, 0.011f, (points[0].y - 0.5f) * activateTexture.height * scaleMeter);

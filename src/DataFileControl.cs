@@ -13,7 +13,7 @@ public class DataFileControl : MonoBehaviour
     string jsonString;
     string filename;
     /// <summary>
-    /// Holds at most 16 entries. A file with more lines overflows the array.
+    /// Sized by showData to the file's lines.
     /// </summary>
     Export.objData[] jsonData = new Export.objData[16];
     public Button ShowButton, DeleteButton, ColorButton;
@@ -23,6 +23,7 @@ public class DataFileControl : MonoBehaviour
     {
         filename = transform.Find("LoadFileName").GetComponent<Text>().text;
         int cnt = 0;
+        jsonData = new Export.objData[File.ReadAllLines(Export.dataPath + filename).Length];
             // Each line of the file is one JSON marker, as written by Export.SaveData.
             foreach (string line in File.ReadLines(Export.dataPath + filename))
             {
@@ -37,7 +38,7 @@ public class DataFileControl : MonoBehaviour
         // All cubes in the group share one material, so colorChange recolours them together.
         objMat = new Material(Shader.Find("Standard"));
 
-        // Goes through all 16 slots, including any not filled from the file.
+        // One cube per line of the file.
         foreach (Export.objData data in jsonData)
         {
             GameObject IdObject = GameObject.CreatePrimitive(PrimitiveType.Cube);
@@ -60,6 +61,7 @@ public class DataFileControl : MonoBehaviour
     public void deleteData()
     {
         Destroy(GameObject.Find(filename));
+        Destroy(objMat);
 
         GetComponent<Image>().color = new Color32(48, 48, 48, 255);
         DeleteButton.interactable = false;

@@ -20,7 +20,7 @@ public class Export : MonoBehaviour
         public float scx, scy, scz;
     }
     /// <summary>
-    /// Room for 16 markers. More markers tagged Marker would overflow the array.
+    /// Room for 16 markers; SaveData makes room for more when more are tagged Marker.
     /// </summary>
     public objData[] markerObj = new objData[16];
 
@@ -63,6 +63,7 @@ public class Export : MonoBehaviour
         int cnt = 0;
         GameObject[] planetags = GameObject.FindGameObjectsWithTag("Marker");
         string[] jsonStr = new string[planetags.Length];
+        if (markerObj.Length < planetags.Length) System.Array.Resize(ref markerObj, planetags.Length);
         foreach (GameObject planetag in planetags)
         {
             markerObj[cnt].name = planetag.name;

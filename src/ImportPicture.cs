@@ -107,15 +107,17 @@ public class ImportPicture : MonoBehaviour
             loadedImage.LoadImage(imageData);
             RectTransform rect = displayImage.GetComponent<RectTransform>();
             float aspectRatio = (float)loadedImage.width / loadedImage.height;
-            // Keeps the rect's height for landscape images and its width for portrait ones,
-            // stretching the other side, e.g. a 200x200 rect with a 2:1 image becomes 400x200.
+            // The rect's shorter side becomes the height for landscape images and the width for
+            // portrait ones, stretching the other side, e.g. a 200x200 rect with a 2:1 image becomes
+            // 400x200.
+            float side = Mathf.Min(rect.sizeDelta.x, rect.sizeDelta.y);
             if (aspectRatio >= 1)
             {
-                rect.sizeDelta = new Vector2(rect.sizeDelta.y * aspectRatio, rect.sizeDelta.y);
+                rect.sizeDelta = new Vector2(side * aspectRatio, side);
             }
             else 
             {
-                rect.sizeDelta = new Vector2(rect.sizeDelta.x, rect.sizeDelta.x / aspectRatio);
+                rect.sizeDelta = new Vector2(side, side / aspectRatio);
             }
             displayImage.sprite = Sprite.Create(loadedImage, new Rect(0, 0, loadedImage.width, loadedImage.height), new Vector2(0.5f, 0.5f));
             displayImage.gameObject.SetActive(true);
@@ -257,7 +259,7 @@ public class ImportPicture : MonoBehaviour
 
     void CalculateScale()
     {
-        if (pointIndex < 3)
+        if (pointIndex < 3 || points[1] == points[2])
         {
             Debug.Log("add two points for measurements first to calculate autoscale ");
             return;
@@ -269,7 +271,11 @@ public class ImportPicture : MonoBehaviour
         float distance = Mathf.Sqrt(xDist*xDist + yDist*yDist);
 
         // convert measured distance to meters and calc out final scale X
-        float.TryParse(measurement.text, out measurementMeters);
+        if (!float.TryParse(measurement.text, out measurementMeters))
+        {
+            Debug.Log("type the measured distance as a number to calculate autoscale ");
+            return;
+        }
         // Despite the name, this is meters per pixel; e.g. 5 m over 500 px gives 0.01, and a 2000
         // px wide image then spans 20 m.
         float pixelsPerMeter = measurementMeters / distance;
@@ -340,8 +346,8 @@ public class ImportPicture : MonoBehaviour
 
                 //to create render object to display
                 pdfRenderer = new PDFRenderer();
-                // The aspect ratio is taken from page 0 only; later pages render at this same
-                // ratio.
+                // The aspect ratio is taken from page 0 here; RenderNewPdfPage takes each later
+                // page's own.
                 int originalWidth = pdfDocument.GetPageWidth(0);
                 int originalHeight = pdfDocument.GetPageHeight(0);
                 pdfRatio = (float)originalWidth/originalHeight;
@@ -380,14 +386,15 @@ public class ImportPicture : MonoBehaviour
 
                 RectTransform rect = displayImage.GetComponent<RectTransform>();
                 float aspectRatio = (float)loadedImage.width / loadedImage.height;
+                float side = Mathf.Min(rect.sizeDelta.x, rect.sizeDelta.y);
 
                 if (aspectRatio >= 1)
                 {
-                    rect.sizeDelta = new Vector2(rect.sizeDelta.y * aspectRatio, rect.sizeDelta.y);
+                    rect.sizeDelta = new Vector2(side * aspectRatio, side);
                 }
                 else
                 {
-                    rect.sizeDelta = new Vector2(rect.sizeDelta.x, rect.sizeDelta.x / aspectRatio);
+                    rect.sizeDelta = new Vector2(side, side / aspectRatio);
                 }
                 displayImage.sprite = Sprite.Create(loadedImage, new Rect(0, 0, loadedImage.width, loadedImage.height), new Vector2(0.5f, 0.5f));
                 displayImage.gameObject.SetActive(true);
@@ -410,15 +417,21 @@ public class ImportPicture : MonoBehaviour
             int newPageIndex;
             int.TryParse(pageIndex.text, out newPageIndex);
             if (newPageIndex < 0 || newPageIndex >= pdfPageCount) return;
+            pdfRatio = (float)pdfDocument.GetPageWidth(newPageIndex) / pdfDocument.GetPageHeight(newPageIndex);
 
             // While scaling is open, the page replaces loadedImage and the sprite, and the rect
             // keeps its earlier size; otherwise it goes straight onto planeDXF.
             if (autoScalerUI.activeSelf)
             {
+                Destroy(loadedImage);
                 loadedImage = pdfRenderer.RenderPageToTexture(pdfDocument.GetPage(newPageIndex), width: 8000, height: Mathf.RoundToInt(8000f / pdfRatio));
                 displayImage.sprite = Sprite.Create(loadedImage, new Rect(0, 0, loadedImage.width, loadedImage.height), new Vector2(0.5f, 0.5f));
             }
-            else planeDXF.GetComponent<Renderer>().material.mainTexture = pdfRenderer.RenderPageToTexture(pdfDocument.GetPage(newPageIndex), width: 8000, height: Mathf.RoundToInt(8000f / pdfRatio));
+            else
+            {
+                Destroy(planeDXF.GetComponent<Renderer>().material.mainTexture);
+                planeDXF.GetComponent<Renderer>().material.mainTexture = pdfRenderer.RenderPageToTexture(pdfDocument.GetPage(newPageIndex), width: 8000, height: Mathf.RoundToInt(8000f / pdfRatio));
+            }
         }
     }
     public void PdfNextPage(InputField pdfPageInput)

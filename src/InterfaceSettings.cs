@@ -169,8 +169,7 @@ public class InterfaceSettings : MonoBehaviour
             }
         }
         int activeTrackers = 0;
-        // Only device indices 0 to 9 are counted.
-        for (uint i = 0; i < 10; i++)
+        for (uint i = 0; i < SteamVR.connected.Length; i++)
         {
             if (SteamVR.connected[i] &&
                 SteamVR.instance.hmd.GetTrackedDeviceClass(i) == ETrackedDeviceClass.GenericTracker)

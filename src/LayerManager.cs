@@ -79,8 +79,8 @@ public class LayerManager : MonoBehaviour {
 
             // Init PDFRenderer
             PDFRenderer _pdfRenderer = new PDFRenderer();
-            int width = _pdfDocument.GetPageWidth(0);
-            int height = _pdfDocument.GetPageHeight(0);
+            int width = _pdfDocument.GetPageWidth(pdfPageIndex);
+            int height = _pdfDocument.GetPageHeight(pdfPageIndex);
             float currentAspectRatio = (float)width / height;
 
             // Calculate the new height based on the desired width and the original aspect ratio
@@ -94,6 +94,7 @@ public class LayerManager : MonoBehaviour {
             layers[iLayer].layerType = LayerType.PDF;
             layers[iLayer].pdfPageIndex = pdfPageIndex;
             layers[iLayer].filePath = path;
+            ReleaseLayerTexture(iLayer);
             layers[iLayer].layerPlane.GetComponent<Renderer>().material.mainTexture = pageImage;
             float oSize = projectionCamera.orthographicSize * 0.2f;
             if (bKeepLayerScale == false)
@@ -115,6 +116,7 @@ public class LayerManager : MonoBehaviour {
             // Layer Settings
             layers[iLayer].layerType = LayerType.Image;
             layers[iLayer].filePath = path;
+            ReleaseLayerTexture(iLayer);
             layers[iLayer].layerPlane.GetComponent<Renderer>().material.mainTexture = texture;
             float oSize = projectionCamera.orthographicSize * 0.2f;
             if (bKeepLayerScale == false)
@@ -198,6 +200,7 @@ public class LayerManager : MonoBehaviour {
         layers[iLayer].layerType = LayerType.CAD;
         layers[iLayer].pdfPageIndex = 0;
         layers[iLayer].filePath = path;
+        ReleaseLayerTexture(iLayer);
         layers[iLayer].layerPlane.GetComponent<Renderer>().material.mainTexture = pageImage;
         float oSize = projectionCamera.orthographicSize * 0.2f;
         if (bKeepLayerScale == false)
@@ -261,8 +264,14 @@ public class LayerManager : MonoBehaviour {
         float currentAspectRatio = (float)width / height;
         // Calculate the new height based on the desired width and the original aspect ratio
         Texture2D pageImage = activePdfRenderer.RenderPageToTexture(activePdfDoc.GetPage(pageInputValue), 8000, Mathf.RoundToInt(8000 / currentAspectRatio));
+        ReleaseLayerTexture(iActiveLayer);
         layers[iActiveLayer].layerPlane.GetComponent<Renderer>().material.mainTexture = pageImage;
         layers[iActiveLayer].pdfPageIndex = pageInputValue;
+    }
+    // The texture that a new one replaces is destroyed, unless it is the shared empty layer's.
+    void ReleaseLayerTexture(int iLayer) {
+        Texture oldTexture = layers[iLayer].layerPlane.GetComponent<Renderer>().material.mainTexture;
+        if (oldTexture != t_emptyLayer) Destroy(oldTexture);
     }
     public void PdfNextPage(InputField pdfPageInput) {
         if (pdfPageInput == null) return;
@@ -375,8 +384,9 @@ public class LayerManager : MonoBehaviour {
 
     void Update() {
         if (watchFileChanged) {
-            watchFileChanged = false;
+            // Cleared after the import, so a file still locked by its writer is read again next frame.
             ImportPlan(0, Path.Combine(watcher.Path, watcher.Filter), layers[0].pdfPageIndex, true);
+            watchFileChanged = false;
 
             SystemMonitor.consoleLog.text = "FileWatcher: New file" + System.DateTime.Now.ToString();
         }

@@ -9,6 +9,7 @@ public class MediaPlayer : MonoBehaviour {
     public GameObject mediaItemPrefab;
 
     private bool isPlayingVideo;
+    private Texture2D playedImage;
     public GameObject playlistContent;
 
     List<string> mediaPaths = new List<string>();
@@ -35,6 +36,7 @@ public class MediaPlayer : MonoBehaviour {
     }
 
     bool IsVideoFile(string path) {
+        path = path.ToLowerInvariant();
         return path.EndsWith(".mp4") || path.EndsWith(".mov") || path.EndsWith(".avi");
     }
 
@@ -46,16 +48,19 @@ public class MediaPlayer : MonoBehaviour {
         isPlayingVideo = false;
         Texture2D texture = LoadImageFromFile(path);
         if (texture != null) {
-            floorRenderer.material.mainTexture = texture;
+            Destroy(playedImage);
+            floorRenderer.material.mainTexture = playedImage = texture;
         }
     }
 
     Texture2D LoadImageFromFile(string path) {
+        if (!File.Exists(path)) return null;
         byte[] imageBytes = File.ReadAllBytes(path);
         Texture2D texture = new Texture2D(2, 2);
         if (texture.LoadImage(imageBytes)) {
             return texture;
         }
+        Destroy(texture);
         return null;
     }
 

@@ -81,6 +81,8 @@ public class ObjectSelect : MonoBehaviour
             editPanel.GetComponent<CanvasGroup>().alpha = 1;
             selectedObjID = this.gameObject.GetInstanceID();
             isSelected = true;
+            // The panel's unit dropdown applies to this object too.
+            ToggleUnit(unitDropDown);
             // The colour is saved before tinting so Update can restore it; the isSelected guard
             // stops a second click from saving the tint itself.
             originalColor = trackRenderer.material.color;
@@ -105,27 +107,30 @@ public class ObjectSelect : MonoBehaviour
 
     private void SubmitWidth(InputField input)
     {
-        if (selectedObjID == this.gameObject.GetInstanceID())
+        float value;
+        if (selectedObjID == this.gameObject.GetInstanceID() && float.TryParse(input.text, out value))
         {
             // The entered value is divided by unit so that inches typed in are stored as metres,
-            // e.g. 78.74 / 39.37 = 2. float.Parse throws on empty or non-numeric text.
-            gameObject.transform.localScale = new Vector3(float.Parse(input.text)/unit, gameObject.transform.localScale.y, gameObject.transform.localScale.z);
+            // e.g. 78.74 / 39.37 = 2. Empty or non-numeric text is ignored.
+            gameObject.transform.localScale = new Vector3(value/unit, gameObject.transform.localScale.y, gameObject.transform.localScale.z);
         }
     }
 
     private void SubmitLength(InputField input)
     {
-        if (selectedObjID == this.gameObject.GetInstanceID())
+        float value;
+        if (selectedObjID == this.gameObject.GetInstanceID() && float.TryParse(input.text, out value))
         {
-            gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x, float.Parse(input.text)/unit, gameObject.transform.localScale.z);
+            gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x, value/unit, gameObject.transform.localScale.z);
         }
     }
 
     private void SubmitHeight(InputField input)
     {
-        if (selectedObjID == this.gameObject.GetInstanceID())
+        float value;
+        if (selectedObjID == this.gameObject.GetInstanceID() && float.TryParse(input.text, out value))
         {
-            gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x, gameObject.transform.localScale.y, float.Parse(input.text)/unit);
+            gameObject.transform.localScale = new Vector3(gameObject.transform.localScale.x, gameObject.transform.localScale.y, value/unit);
         }
     }
 

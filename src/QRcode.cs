@@ -10,7 +10,7 @@ public class QRcode : MonoBehaviour
     public Text DebugText; 
     /// <summary>
     /// Frame counter that throttles QR regeneration to once every 100 frames, because encoding a
-    /// code allocates a new texture each time.
+    /// code allocates a new texture each time; the one it replaces is destroyed.
     /// </summary>
     int i=1;
     private static Color32[] Encode(string textForEncoding, int width, int height)
@@ -54,6 +54,7 @@ public class QRcode : MonoBehaviour
         DebugText.text = "position (x,y,z) = "+transform.localPosition.ToString();
         if(i%100==0){
         i=0;
+        Destroy(QR.texture);
         QR.texture = generateQR(transform.localPosition.ToString());
         }
         i++;

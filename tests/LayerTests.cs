@@ -96,7 +96,9 @@ public class LayerTests : System.IDisposable
         Play.Start();
         Import(1, Play.Write("pages.pdf", null, (200, 100), (100, 100), (100, 200)));
         var page = Play.Get<InputField>("PdfPageInput");
+        Texture first = Mat(1).mainTexture;
         Do("type PdfPageInput 2");
+        Assert.True(first == null);
         Assert.Equal(((8000, 8000), 1), (Size(1), L(1).pdfPageIndex));
         Do("click PdfNext", "click PdfNext");
         Assert.Equal(("3", (8000, 16000)), (page.text, Size(1)));
@@ -115,10 +117,12 @@ public class LayerTests : System.IDisposable
             Import(0, Play.Png("watched.png", 400, 200));
             Assert.True(Shown("FileWatcherIcon"));
             Do("type ScaleInput 2");
+            Texture old = Mat(0).mainTexture;
             Play.Png("watched.png", 300, 300);
             for (int i = 0; i < 100 && !Text("ConsoleLog").StartsWith("FileWatcher: New file"); i++) { System.Threading.Thread.Sleep(50); Host.RunFrame(); }
             Assert.StartsWith("FileWatcher: New file", Text("ConsoleLog"));
             Assert.Equal(((300, 300), "(2.00, 1.11, 1.00)"), (Size(0), T(0).localScale.ToString()));
+            Assert.True(old == null && Play.Get<LayerManager>("Manager").t_emptyLayer);
         });
     }
 
@@ -159,6 +163,8 @@ public class LayerTests : System.IDisposable
         Assert.Equal(1.3f, container.localScale.x, 4);
         Assert.True(new Vector2(50, 20) == (Vector2)container.localPosition);
 
+        Do("type AutoScalerMeasurement 8 m", "click ApplyAutoScale");
+        Assert.Equal((true, "(1.80, 1.00, 0.90)"), (Shown("AutoScalerUI"), T(0).localScale.ToString()));
         Do("type AutoScalerMeasurement 8", "click ApplyAutoScale");
         Assert.False(Shown("AutoScalerUI"));
         // 640 of the preview's 1200 units apart: that share of the 10-unit plane is 8 m

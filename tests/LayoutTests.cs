@@ -83,9 +83,11 @@ public class LayoutTests
     public void ShowRecolourAndDeleteALayout()
     {
         string dir = StartIn("show");
+        for (int i = 5; i <= 17; i++) new GameObject("Marker" + i).tag = "Marker";
         Save("A");
         Play.Do("click Show");
         GameObject group = GameObject.Find("A.json");
+        Assert.Equal(17, group.transform.Cast<Transform>().Count());
         Assert.Equal("ShownData", group.tag);
         var cubes = Enumerable.Range(1, 4).Select(i => group.transform.Find("Marker" + i)).ToArray();
         Assert.True(cubes[1].position == Marker(2).position && cubes[1].localScale == Marker(2).localScale);
@@ -142,6 +144,9 @@ public class LayoutTests
         Assert.Equal((2 * 39.37f).ToString(), Play.Get<InputField>("Width").text);
         Play.Do("type Height 39.37");
         Assert.Equal(1f, cube.localScale.z, 4);
+        Play.ClickAt(Marker(3).position);
+        Play.Do("type Width 39.37");
+        Assert.Equal(1f, Marker(3).localScale.x, 4);
 
         Play.ClickAt(Marker(1).position);
         Play.Do("click DeleteObj");
@@ -179,7 +184,7 @@ public class LayoutTests
             Assert.All(tracked, t => Assert.True(t.enabled && t.transform.position == new Vector3(0, 0, -4)));
             Assert.False(GameObject.Find("LoadingBox"));
             Assert.True(Play.Get<Text>("TrackingStatus").enabled);
-            Assert.Equal("- Status: 1 active tracker(s).", Text("TrackingStatus"));
+            Assert.Equal("- Status: 2 active tracker(s).", Text("TrackingStatus"));
         }
         finally
         {
@@ -207,7 +212,9 @@ public class LayoutTests
         Play.Frames(1);
         Assert.Equal("position (x,y,z) = (1.25, 0.50, -2.00)", Text("QRDebugText"));
         Assert.Equal("0.00, 0.00, 0.00", Decode());
+        Texture first = Play.Get<RawImage>("QRImage").texture;
         Play.Frames(99);
         Assert.Equal("(1.25, 0.50, -2.00)", Decode());
+        Assert.True(first == null);
     }
 }

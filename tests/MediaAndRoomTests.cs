@@ -17,12 +17,12 @@ public class MediaAndRoomTests
     {
         PlayerPrefs.DeleteAll();
         Play.Start("Media_scene");
-        string png = Play.Png("floor.png", 64, 32), mp4 = Path.Combine(Play.Dir, "clip.mp4");
+        string png = Play.Png("floor.png", 64, 32), mp4 = Path.Combine(Play.Dir, "clip.MP4");
         File.WriteAllBytes(mp4, new byte[16]);
         Play.Do("click Browse", png);
         Play.Do("click Browse", mp4);
         Play.Do("click Browse", "");
-        Assert.Equal(new[] { "floor.png", "clip.mp4" }, Names());
+        Assert.Equal(new[] { "floor.png", "clip.MP4" }, Names());
 
         Play.Do("click Play");
         var texture = GameObject.Find("MediaPlane").GetComponent<Renderer>().material.mainTexture;
@@ -36,11 +36,11 @@ public class MediaAndRoomTests
         Assert.False(video.isPlaying);
 
         Play.Do("click Delete");
-        Assert.Equal(new[] { "clip.mp4" }, Names());
+        Assert.Equal(new[] { "clip.MP4" }, Names());
         Application.Quit();
 
         Play.Start("Media_scene");
-        Assert.Equal(new[] { "clip.mp4" }, Names());
+        Assert.Equal(new[] { "clip.MP4" }, Names());
         Play.Do("click Play");
         Assert.Equal(mp4, Play.Get<VideoPlayer>("VideoPlayer").url);
     }

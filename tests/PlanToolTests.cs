@@ -74,6 +74,9 @@ public class PlanToolTests
         Assert.Equal("(133, 100) (267, 100)", TextOf("PointText1") + " " + TextOf("PointText2"));
         Mouse(770, 545, true); Mouse(860, 540, true); Mouse(860, 540);
         Assert.Equal("(167, 100)", TextOf("PointText1"));
+        Play.Do("type ScalingMeasurement 5 m");
+        Clicks("CalculateScale");
+        Assert.True(Shown("ScalingView") && Plan.transform.localScale == s);
         Play.Do("type ScalingMeasurement 5");
         Clicks("CalculateScale");
         Near(new Vector3(2, 1, 1), Plan.transform.localScale);
@@ -100,19 +103,20 @@ public class PlanToolTests
         Assert.Equal("/ 3", TextOf("PicturePdfPageCount"));
         var page = Play.Get<InputField>("PicturePdfPage");
         Play.Do("type PicturePdfPage 1");
-        Texture before = PlanTexture;
+        Texture before = PlanTexture, first = before;
         foreach (var (button, shows, renders) in new[] { ("Next", "2", true), ("Next", "2", false), ("Prev", "1", true), ("Prev", "0", true), ("Prev", "0", false) })
         {
             Clicks("PicturePdf" + button);
             Assert.Equal(shows, page.text);
             Assert.Equal(renders, before != (before = PlanTexture));
         }
+        Assert.True(first == null);
         Play.Do("click LoadPDF", pdf);
         var image = Play.Get<Image>("ScalingImage");
         Texture shown = image.sprite.texture;
         Assert.True(Shown("ScalingView") && shown.width == 8000);
         Clicks("PicturePdfNext", "UnloadPicture");
-        Assert.NotSame(shown, image.sprite.texture);
+        Assert.True(shown == null && image.sprite.texture);
         Assert.False(Plan.activeSelf || Shown("ScalingView") || Shown("ScalingImage") || Shown("PicturePdfPageUI"));
     }
 

@@ -575,7 +575,7 @@ namespace UnityEngine
                 c.gameObject.components.Remove(c);
                 return;
             }
-            var go = (GameObject)o;
+            if (!(o is GameObject go)) { o.destroyed = true; return; }
             foreach (Transform child in go.transform) DestroyNow(child.gameObject);
             foreach (var comp in go.components.ToList()) { if (comp is MonoBehaviour) Call(comp, "OnDestroy"); comp.destroyed = true; }
             go.transform.parentTransform?.children.Remove(go.transform);
