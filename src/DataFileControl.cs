@@ -23,9 +23,10 @@ public class DataFileControl : MonoBehaviour
     {
         filename = transform.Find("LoadFileName").GetComponent<Text>().text;
         int cnt = 0;
-        jsonData = new Export.objData[File.ReadAllLines(Export.dataPath + filename).Length];
+        string[] lines = File.ReadAllLines(Export.dataPath + filename);
+        jsonData = new Export.objData[lines.Length];
             // Each line of the file is one JSON marker, as written by Export.SaveData.
-            foreach (string line in File.ReadLines(Export.dataPath + filename))
+            foreach (string line in lines)
             {
                 jsonData[cnt] = JsonUtility.FromJson<Export.objData>(line);
                 cnt++;
