@@ -16,7 +16,7 @@ public class AutoScaler : MonoBehaviour
     public Image previewImage;
     public InputField measurement;
     private LayerManager layerManager;
-    private Texture2D activateTexture;
+    private Texture2D activeTexture;
     private float measurementMeters;
     /// <summary>
     /// Normalized 0..1 image coordinates. Slot 0 is the origin, fixed at the image centre (0.5,
@@ -179,19 +179,19 @@ public class AutoScaler : MonoBehaviour
         // point's, so the measured line stays horizontal or vertical.
         if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
         {
-            int anotherIdx = index == 1 ? 2 : 1;
-            if (pointMarkers[anotherIdx].activeSelf)
+            int otherIndex = index == 1 ? 2 : 1;
+            if (pointMarkers[otherIndex].activeSelf)
             {
-                Vector2 lastPos = pointMarkers[anotherIdx].GetComponent<RectTransform>().anchoredPosition;
-                Vector2 delta = localCursor - lastPos;
+                Vector2 otherPos = pointMarkers[otherIndex].GetComponent<RectTransform>().anchoredPosition;
+                Vector2 delta = localCursor - otherPos;
 
                 if (Mathf.Abs(delta.x) > Mathf.Abs(delta.y))
                 {
-                    localCursor.y = lastPos.y; // Snap to x-axis
+                    localCursor.y = otherPos.y; // Snap to x-axis
                 }
                 else
                 {
-                    localCursor.x = lastPos.x; // Snap to y-axis
+                    localCursor.x = otherPos.x; // Snap to y-axis
                 }
             }
         }
@@ -215,9 +215,9 @@ public class AutoScaler : MonoBehaviour
         // Layers with no file loaded have nothing to measure.
         if (layerManager.layers[layerManager.iActiveLayer].filePath == "") return;
 
-        activateTexture = layerManager.layers[layerManager.iActiveLayer].layerPlane.GetComponent<Renderer>().material.mainTexture as Texture2D;
+        activeTexture = layerManager.layers[layerManager.iActiveLayer].layerPlane.GetComponent<Renderer>().material.mainTexture as Texture2D;
         RectTransform previewImageRect = previewImage.GetComponent<RectTransform>();
-        float ratio = (float)activateTexture.width / activateTexture.height;
+        float ratio = (float)activeTexture.width / activeTexture.height;
 
         // Keeps the preview at the texture's aspect ratio. The current shorter side becomes the
         // height of wide images and the width of tall ones, and the other side grows.
@@ -230,7 +230,7 @@ public class AutoScaler : MonoBehaviour
         {
             previewImageRect.sizeDelta = new Vector2(side, side / ratio );
         }
-        previewImage.sprite = Sprite.Create(activateTexture, new Rect(0, 0, activateTexture.width, activateTexture.height), new Vector2(0.5f, 0.5f));
+        previewImage.sprite = Sprite.Create(activeTexture, new Rect(0, 0, activeTexture.width, activeTexture.height), new Vector2(0.5f, 0.5f));
         blackoutPanel.SetActive(true);
         previewImage.gameObject.SetActive(true);
         autoScalerUI.SetActive(true);
@@ -250,8 +250,8 @@ public class AutoScaler : MonoBehaviour
         // Normalized points are scaled by texture size, so the distance is in real texture pixels.
         // For example, a difference of (0.5, 0) on a 2000 px wide texture gives 1000 px. With 10 m
         // typed, that is 0.01 m per pixel.
-        float pixelWidth = Mathf.Abs((points[2].x - points[1].x) * activateTexture.width);
-        float pixelHeight = Mathf.Abs((points[2].y - points[1].y) * activateTexture.height);
+        float pixelWidth = Mathf.Abs((points[2].x - points[1].x) * activeTexture.width);
+        float pixelHeight = Mathf.Abs((points[2].y - points[1].y) * activeTexture.height);
         float pixelDistance = Mathf.Sqrt(pixelWidth * pixelWidth + pixelHeight * pixelHeight);
         // Text that does not parse leaves the layer's scale as it was.
         if (!float.TryParse(measurement.text, out measurementMeters))
@@ -261,10 +261,9 @@ public class AutoScaler : MonoBehaviour
         }
         float scaleMeter = measurementMeters / pixelDistance;
 
-        Vector3 originPos = new Vector3((points[0].x - 0.5f) * activateTexture.width * scaleMeter, 0.011f, (points[0].y - 0.5f) * activateTexture.height * scaleMeter);
         // Divided by 10 because a default Unity plane is 10 units across. A 2000 px texture at
         // 0.01 m/px gives scale 2, so the plane is 20 m wide.
-        layerManager.layers[layerManager.iActiveLayer].layerPlane.transform.localScale = new Vector3(activateTexture.width * scaleMeter / 10, 1, activateTexture.height * scaleMeter / 10);
+        layerManager.layers[layerManager.iActiveLayer].layerPlane.transform.localScale = new Vector3(activeTexture.width * scaleMeter / 10, 1, activeTexture.height * scaleMeter / 10);
 
         // Resets so the next session starts placing at slot 1 again.
         pointIndex = 1;
