@@ -276,20 +276,18 @@ public class ImportPicture : MonoBehaviour
             Debug.Log("type the measured distance as a number to calculate autoscale ");
             return;
         }
-        // Despite the name, this is meters per pixel; e.g. 5 m over 500 px gives 0.01, and a 2000
-        // px wide image then spans 20 m.
-        float pixelsPerMeter = measurementMeters / distance;
+        // For example, 5 m over 500 px gives 0.01, and a 2000 px wide image then spans 20 m.
+        float metersPerPixel = measurementMeters / distance;
 
-        GameObject newObj =planeDXF;
         // Dividing by 10 turns meters into localScale because the plane mesh is 10 units across;
         // 20 m becomes a scale of 2.
         Vector3 scale = new Vector3(
-        ((loadedImage.width * pixelsPerMeter)/10), //plane mesh spans 10 units
+        ((loadedImage.width * metersPerPixel)/10), //plane mesh spans 10 units
         1,
-        ((loadedImage.height * pixelsPerMeter)/10));
+        ((loadedImage.height * metersPerPixel)/10));
 
-        newObj.transform.localScale = scale;
-        newObj.GetComponent<Renderer>().material.mainTexture = loadedImage;
+        planeDXF.transform.localScale = scale;
+        planeDXF.GetComponent<Renderer>().material.mainTexture = loadedImage;
 
         //reset values post op
         pointIndex =1;
@@ -298,9 +296,9 @@ public class ImportPicture : MonoBehaviour
         foreach (var text in pointTexts) { text.gameObject.SetActive(false); }
         displayImage.gameObject.SetActive(false);
         autoScalerUI.SetActive(false);
-        newObj.SetActive(true);
+        planeDXF.SetActive(true);
 
-        GetComponent<PlanControl>().planeDXF = newObj;
+        GetComponent<PlanControl>().planeDXF = planeDXF;
 
         bImageLoaded = false;
     }
@@ -310,12 +308,12 @@ public class ImportPicture : MonoBehaviour
         planeDXF.GetComponent<Renderer>().material.mainTexture = loadedImage;
         // The depth is tied to the orthographic size, and the width follows from the image's
         // aspect ratio, so no measurement is needed.
-        float xAxisDim = projectionCamera.orthographicSize * 0.2f; //arbitrary scale relation from the fixed camera scale
+        float zAxisDim = projectionCamera.orthographicSize * 0.2f; //arbitrary scale relation from the fixed camera scale
 
         Vector3 scale = new Vector3(
-        xAxisDim * loadedImage.width / loadedImage.height,
+        zAxisDim * loadedImage.width / loadedImage.height,
         1,
-        xAxisDim);
+        zAxisDim);
         planeDXF.transform.localScale = scale;
 
         //reset values post op
