@@ -61,21 +61,21 @@ public class Export : MonoBehaviour
         gameObject.GetComponent<RuntimeExporterMono>().Export3D(projectName);
 
         int cnt = 0;
-        GameObject[] planetags = GameObject.FindGameObjectsWithTag("Marker");
-        string[] jsonStr = new string[planetags.Length];
-        if (markerObj.Length < planetags.Length) System.Array.Resize(ref markerObj, planetags.Length);
-        foreach (GameObject planetag in planetags)
+        GameObject[] markers = GameObject.FindGameObjectsWithTag("Marker");
+        string[] jsonStr = new string[markers.Length];
+        if (markerObj.Length < markers.Length) System.Array.Resize(ref markerObj, markers.Length);
+        foreach (GameObject marker in markers)
         {
-            markerObj[cnt].name = planetag.name;
-            markerObj[cnt].posx = planetag.transform.position.x;
-            markerObj[cnt].posy = planetag.transform.position.y;
-            markerObj[cnt].posz = planetag.transform.position.z;
-            markerObj[cnt].rotx = planetag.transform.rotation.eulerAngles.x;
-            markerObj[cnt].roty = planetag.transform.rotation.eulerAngles.y;
-            markerObj[cnt].rotz = planetag.transform.rotation.eulerAngles.z;
-            markerObj[cnt].scx = planetag.transform.localScale.x;
-            markerObj[cnt].scy = planetag.transform.localScale.y;
-            markerObj[cnt].scz = planetag.transform.localScale.z;
+            markerObj[cnt].name = marker.name;
+            markerObj[cnt].posx = marker.transform.position.x;
+            markerObj[cnt].posy = marker.transform.position.y;
+            markerObj[cnt].posz = marker.transform.position.z;
+            markerObj[cnt].rotx = marker.transform.rotation.eulerAngles.x;
+            markerObj[cnt].roty = marker.transform.rotation.eulerAngles.y;
+            markerObj[cnt].rotz = marker.transform.rotation.eulerAngles.z;
+            markerObj[cnt].scx = marker.transform.localScale.x;
+            markerObj[cnt].scy = marker.transform.localScale.y;
+            markerObj[cnt].scz = marker.transform.localScale.z;
 
             jsonStr[cnt] = JsonUtility.ToJson(markerObj[cnt]); 
             cnt++;
@@ -88,6 +88,6 @@ public class Export : MonoBehaviour
     }
     public void DataPathChanged()
     {
-        dataPath = dataPathInput.text.ToString();
+        dataPath = dataPathInput.text;
     }
 }
