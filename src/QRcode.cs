@@ -12,7 +12,7 @@ public class QRcode : MonoBehaviour
     /// Frame counter that throttles QR regeneration to once every 100 frames, because encoding a
     /// code allocates a new texture each time; the one it replaces is destroyed.
     /// </summary>
-    int i=1;
+    int frameCounter=1;
     private static Color32[] Encode(string textForEncoding, int width, int height)
     {
         var writer = new BarcodeWriter
@@ -52,11 +52,11 @@ public class QRcode : MonoBehaviour
         // The text label updates every frame, but the QR code only updates when the counter is
         // reached.
         DebugText.text = "position (x,y,z) = "+transform.localPosition.ToString();
-        if(i%100==0){
-        i=0;
+        if(frameCounter%100==0){
+        frameCounter=0;
         Destroy(QR.texture);
         QR.texture = generateQR(transform.localPosition.ToString());
         }
-        i++;
+        frameCounter++;
     }
 }
