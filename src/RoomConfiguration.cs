@@ -56,7 +56,7 @@ public class RoomConfiguration : MonoBehaviour
         string json = File.ReadAllText(configPath);
         Config config = JsonUtility.FromJson<Config> (json);
 
-        if (config.viosoWarpBlend ==true)
+        if (config.viosoWarpBlend)
         {
             renderTextureUI.GetComponent<RectTransform>().sizeDelta = new Vector2(config.displayWidthPixels, config.displayHeightPixels);
 
