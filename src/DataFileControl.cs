@@ -25,12 +25,12 @@ public class DataFileControl : MonoBehaviour
         int cnt = 0;
         string[] lines = File.ReadAllLines(Export.dataPath + filename);
         jsonData = new Export.objData[lines.Length];
-            // Each line of the file is one JSON marker, as written by Export.SaveData.
-            foreach (string line in lines)
-            {
-                jsonData[cnt] = JsonUtility.FromJson<Export.objData>(line);
-                cnt++;
-            }
+        // Each line of the file is one JSON marker, as written by Export.SaveData.
+        foreach (string line in lines)
+        {
+            jsonData[cnt] = JsonUtility.FromJson<Export.objData>(line);
+            cnt++;
+        }
 
         // The group is named after the file, so deleteData can find it by name, and it is tagged
         // so Compare can find it.
