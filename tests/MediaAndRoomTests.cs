@@ -126,7 +126,7 @@ public class MediaAndRoomTests
     [Fact]
     public void LicenceToolWritesTheIdXoredWithTheKey()
     {
-        const string key = "issue6-test-key";
+        const string key = "generator-test-key";
         string file = Path.Combine(Application.dataPath, "license.key");
         try
         {
