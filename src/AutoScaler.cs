@@ -259,11 +259,11 @@ public class AutoScaler : MonoBehaviour
             SystemMonitor.consoleLog.text = "(!) The measurement is not a number. Type the distance in metres";
             return;
         }
-        float scaleMeter = measurementMeters / pixelDistance;
+        float metersPerPixel = measurementMeters / pixelDistance;
 
         // Divided by 10 because a default Unity plane is 10 units across. A 2000 px texture at
         // 0.01 m/px gives scale 2, so the plane is 20 m wide.
-        layerManager.layers[layerManager.iActiveLayer].layerPlane.transform.localScale = new Vector3(activeTexture.width * scaleMeter / 10, 1, activeTexture.height * scaleMeter / 10);
+        layerManager.layers[layerManager.iActiveLayer].layerPlane.transform.localScale = new Vector3(activeTexture.width * metersPerPixel / 10, 1, activeTexture.height * metersPerPixel / 10);
 
         // Resets so the next session starts placing at slot 1 again.
         pointIndex = 1;
