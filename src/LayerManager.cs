@@ -101,7 +101,7 @@ public class LayerManager : MonoBehaviour {
                 layers[iLayer].layerPlane.transform.localScale = new Vector3(oSize * pageImage.width / pageImage.height, 1, oSize);
 
             layers[iLayer].layerPlane.SetActive(true);
-            layers[iLayer].fileName.text = Path.GetFileName(path); ;
+            layers[iLayer].fileName.text = Path.GetFileName(path);
 
             activePdfDoc = _pdfDocument;
             activePdfRenderer = _pdfRenderer;
@@ -206,7 +206,7 @@ public class LayerManager : MonoBehaviour {
         if (bKeepLayerScale == false)
             layers[iLayer].layerPlane.transform.localScale = new Vector3(oSize * pageImage.width / pageImage.height, 1, oSize);
         layers[iLayer].layerPlane.SetActive(true);
-        layers[iLayer].fileName.text = Path.GetFileName(path); ;
+        layers[iLayer].fileName.text = Path.GetFileName(path);
     }
 
     // Method for handling when a layer is selected.
